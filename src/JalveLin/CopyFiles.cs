@@ -291,7 +291,7 @@ namespace JalveLin {
 				return transferSize;
 			}
 			set {
-				if(transferSize <= 0) {
+				if(value <= 0) {
 					throw new System.Exception("サイズを 0 以下に設定できません。");
 				}
 				transferSize = value;
