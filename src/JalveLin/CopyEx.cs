@@ -58,6 +58,13 @@ namespace JalveLin
 				return (bool)(cf.Copying);
 			}
 		}
+		public string[] LOG
+		{
+			get
+			{
+				return cf.LOG;
+			}
+		}
         /// <summary>
         /// Returns at once. The copy form runs on a new thread, and Copying or CopyFinished report
         /// its state.
