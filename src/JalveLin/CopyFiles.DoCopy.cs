@@ -71,14 +71,8 @@ namespace JalveLin {
 			progressBarTargetFolder.Invoke(new Chin.Utils.mySetProgressValue(Chin.Utils.SetProgressValue), new object[] { progressBarTargetFolder, 0 });
 			progressBarTargetFolder.Invoke(new Chin.Utils.mySetProgressMax(Chin.Utils.SetProgressMax), new object[] { progressBarTargetFolder, (int)entries });
 
-			if(System.IO.Directory.Exists(destFolder) && (copyOption0 || overwriteAll)) {
-				Chin.Comfirm.ComfirmResult answer = AskOverwrite("同じ名前のフォルダが既に存在します。", sourceFolder, destFolder);
-				if(answer == Chin.Comfirm.ComfirmResult.No) {
-					WriteLog(sourceFolder, destFolder, "スキップしました。");
-					return 0;
-				} else if(answer == Chin.Comfirm.ComfirmResult.Abort) {
-					return 0;
-				}
+			if(System.IO.Directory.Exists(destFolder) && (copyOption0 || overwriteAll) && !AskOverwrite("同じ名前のフォルダが既に存在します。", sourceFolder, destFolder)) {
+				return 0;
 			}
 
 			int result = CopyTree(sourceFolder, destFolder, lastJob);
@@ -139,11 +133,7 @@ namespace JalveLin {
 			int result;
 			try {
 				if(System.IO.File.Exists(destFile) && (copyOption0 || overwriteAll)) {
-					Chin.Comfirm.ComfirmResult answer = AskOverwrite("同じ名前のファイルが既に存在します。", sourceFile, destFile);
-					if(answer == Chin.Comfirm.ComfirmResult.No) {
-						WriteLog(sourceFile, destFile, "スキップしました。");
-						return 0;
-					} else if(answer == Chin.Comfirm.ComfirmResult.Abort) {
+					if(!AskOverwrite("同じ名前のファイルが既に存在します。", sourceFile, destFile)) {
 						return 0;
 					}
 					System.IO.File.Delete(destFile);
@@ -170,20 +160,24 @@ namespace JalveLin {
 		}
 
 		/// <summary>
-		/// 上書き確認。「すべて上書き」の後は確認せずに「はい」を返します。
+		/// 上書き確認。「すべて上書き」の後は確認しません。
+		/// 「いいえ」はスキップをログに残し、「中止」は canceled を立てます。
 		/// </summary>
-		private Chin.Comfirm.ComfirmResult AskOverwrite(string message, string source, string dest) {
+		/// <returns>上書きしてよければ true</returns>
+		private bool AskOverwrite(string message, string source, string dest) {
 			if(overwriteAll) {
-				return Chin.Comfirm.ComfirmResult.Yes;
+				return true;
 			}
 			Chin.Comfirm.ComfirmResult answer = (Chin.Comfirm.ComfirmResult)Invoke(new ShowComfirmHandler(ShowComfirm), new object[] { message, source, dest });
 			if(answer == Chin.Comfirm.ComfirmResult.All) {
 				overwriteAll = true;
+			} else if(answer == Chin.Comfirm.ComfirmResult.No) {
+				WriteLog(source, dest, "スキップしました。");
 			} else if(answer == Chin.Comfirm.ComfirmResult.Abort) {
 				canceled = true;
 				logOutput(System.DateTime.Now.ToString() + "\t\t\tユーザーによりキャンセルされました。");
 			}
-			return answer;
+			return answer == Chin.Comfirm.ComfirmResult.Yes || answer == Chin.Comfirm.ComfirmResult.All;
 		}
 
 		/// <summary>

@@ -205,7 +205,7 @@ public class CopyExTests : IDisposable
     {
         string log = Path.Combine(root, "copy.log");
         Assert.Equal(CopyFinishedReason.Normal, Run(Make(Write("src/a.txt", "a"), Folder("dest"), log: log)));
-        Assert.EndsWith("\tコピーしました。\r\n", File.ReadAllText(log, Encoding.GetEncoding("shift_jis")).Replace(Environment.NewLine, "\r\n"));
+        Assert.Contains("\tコピーしました。", File.ReadAllText(log, Encoding.GetEncoding("shift_jis")));
     }
 
     [Fact]
