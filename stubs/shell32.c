@@ -46,10 +46,13 @@ int SHGetFileInfo(const char *path, int attributes, SHFILEINFO *info, unsigned i
 	snprintf(info->szTypeName, sizeof info->szTypeName, "%s", S_ISDIR(st.st_mode) ? "Folder" : "File");
 	info->hIcon = NULL;
 	if (flags & SHGFI_ICON) {
+		static int started;
 		GdiplusStartupInput input = { 1, NULL, 0, 0 };
 		unsigned long token;
 		void *bitmap = NULL;
-		GdiplusStartup(&token, &input, NULL);
+		if (!started) {
+			started = GdiplusStartup(&token, &input, NULL) == 0;
+		}
 		/* A NULL scan0 gives a blank (transparent) bitmap. */
 		if (GdipCreateBitmapFromScan0(32, 32, 0, PixelFormat32bppARGB, NULL, &bitmap) == 0) {
 			GdipCreateHICONFromBitmap(bitmap, &info->hIcon);
