@@ -1,8 +1,9 @@
 /*
  * Stand-in for the Windows shell, for running under Mono: not the Windows API.
- * It holds only the three functions that Chin.MyFileIcon calls: SHGetFileInfo (shell32),
- * GetLastError and FormatMessage (kernel32). CopyEx.dll.config maps both DLL names to this one
- * library, so they share one error state. Under libgdiplus an HICON is a GpBitmap.
+ * It holds only the four functions that Chin.MyFileIcon calls: SHGetFileInfo (shell32),
+ * GetLastError and FormatMessage (kernel32), DestroyIcon (user32). CopyEx.dll.config maps the
+ * three DLL names to this one library, so they share one error state. Under libgdiplus an HICON
+ * is a GpBitmap.
  */
 #include <errno.h>
 #include <stdio.h>
@@ -30,6 +31,7 @@ int GdipCreateHICONFromBitmap(void *bitmap, void **hicon);
 int GdipDisposeImage(void *image);
 
 #define SHGFI_ICON 0x100
+#define SHGFI_EXETYPE 0x2000
 #define PixelFormat32bppARGB 0x26200A
 
 static int last_error;
@@ -41,6 +43,16 @@ int SHGetFileInfo(const char *path, int attributes, SHFILEINFO *info, unsigned i
 	if (stat(path, &st) != 0) {
 		last_error = errno;
 		return 0;
+	}
+	if (flags & SHGFI_EXETYPE) {
+		/* As on Windows, only the executable type is answered: "MZ" for a program, else 0. */
+		char magic[2] = { 0 };
+		FILE *file = fopen(path, "rb");
+		if (file) {
+			fread(magic, 1, 2, file);
+			fclose(file);
+		}
+		return magic[0] == 'M' && magic[1] == 'Z' ? 0x5A4D : 0;
 	}
 	snprintf(info->szDisplayName, sizeof info->szDisplayName, "%s", name ? name + 1 : path);
 	snprintf(info->szTypeName, sizeof info->szTypeName, "%s", S_ISDIR(st.st_mode) ? "Folder" : "File");
@@ -60,6 +72,11 @@ int SHGetFileInfo(const char *path, int attributes, SHFILEINFO *info, unsigned i
 		}
 	}
 	return 1;
+}
+
+int DestroyIcon(void *icon)
+{
+	return GdipDisposeImage(icon) == 0;
 }
 
 int GetLastError(void)

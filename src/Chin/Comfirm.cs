@@ -74,6 +74,8 @@ namespace Chin
                 {
                     components.Dispose();
                 }
+                if (SrcIcon != null) SrcIcon.Dispose();
+                if (DestIcon != null) DestIcon.Dispose();
             }
             base.Dispose(disposing);
         }
@@ -392,12 +394,11 @@ namespace Chin
             {
                 // The paths are read back from the labels, so LabelFrom and LabelTo must hold the
                 // raw paths given to the constructor.
+                // The icons are painted later, so they are disposed with this dialog and not here.
                 MyFileIcon mfi = new MyFileIcon(LabelFrom.Text);
                 SrcIcon = mfi.TheIcon;
-                mfi.Dispose();
                 mfi = new MyFileIcon(LabelTo.Text);
                 DestIcon = mfi.TheIcon;
-                mfi.Dispose();
                 // File.Exists is false for a directory, so a folder source takes the folder
                 // branch. The destination is assumed to be the same kind as the source.
                 if (File.Exists(LabelFrom.Text))

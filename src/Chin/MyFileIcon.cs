@@ -30,7 +30,7 @@ namespace Chin
 
         [DllImport("kernel32", CharSet = CharSet.Auto)]
         private static extern int FormatMessage(int flags,IntPtr source,int messageId,int languageId,
-        string buffer,uint size,int arguments);
+        System.Text.StringBuilder buffer,uint size,int arguments);
 
         [DllImport("kernel32", CharSet = CharSet.Auto)]
         private static extern int GetLastError();
@@ -121,9 +121,10 @@ namespace Chin
 				// hIcon is filled only when SHGFI_ICON is among the flags.
 				if (info.hIcon != IntPtr.Zero)
 				{
-					// The Icon wraps the native handle. Disposing the Icon does not release that
-					// handle.
-					xTheIcon = Icon.FromHandle(info.hIcon);
+					// Icon.FromHandle does not own the shell's handle, so TheIcon is an owned copy
+					// that Dispose frees, and the shell's handle is destroyed here.
+					xTheIcon = (Icon)Icon.FromHandle(info.hIcon).Clone();
+					DestroyIcon(info.hIcon);
 				}
 				xTypeName=info.TypeName;
 				xDisplayName=info.DisplayName;
@@ -131,7 +132,7 @@ namespace Chin
 			}
             int em = GetLastError();
             System.Console.WriteLine("Error {0}",em);
-            string buf = new string('\0',256);
+            System.Text.StringBuilder buf = new System.Text.StringBuilder(256);
             // 4608 is 0x1000 + 0x200, which is FORMAT_MESSAGE_FROM_SYSTEM combined with
             // FORMAT_MESSAGE_IGNORE_INSERTS.
             int ln = FormatMessage(4608,IntPtr.Zero,em,0,buf,256,0); // 0x00001000 | 0x00000200
@@ -141,14 +142,13 @@ namespace Chin
 		 
 		
 		/// <summary>
-		/// The default flags ask for icon, display name, type name, attributes and exe type. The
-		/// icon is large because SHGFI_SMALLICON is not set.
+		/// The default flags ask for icon, display name, type name and attributes. The icon is
+		/// large because SHGFI_SMALLICON is not set.
 		/// </summary>
 		public MyFileIcon()
 		{
 			xGetFileInfoFlags=GetFileInfo.SHGFI_ICON|GetFileInfo.SHGFI_DISPLAYNAME
-				|GetFileInfo.SHGFI_TYPENAME|GetFileInfo.SHGFI_ATTRIBUTES
-				|GetFileInfo.SHGFI_EXETYPE;
+				|GetFileInfo.SHGFI_TYPENAME|GetFileInfo.SHGFI_ATTRIBUTES;
 		}
 		public MyFileIcon(string fileName):this()
 		{

@@ -88,9 +88,9 @@ namespace JalveLin {
 			// メンバーの初期化
 			if(_WriteLog && LogPath != "") {
 				try {
-					// GetDirectoryName can throw on a malformed path. The catch turns that into
-					// the same "folder missing" IOException.
-					if(!System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(LogPath))) {
+					// A bare file name is checked against the current folder. GetFullPath can throw on
+					// a malformed path, and the catch turns that into the same "folder missing" IOException.
+					if(!System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(LogPath)))) {
 						throw new System.IO.IOException("ログを保存するフォルダが存在しません。");
 					}
 				} catch {
@@ -546,6 +546,7 @@ namespace JalveLin {
 			canceled = true;
 			try {
 				copyThread.Abort();
+				copyThread.Join();
 			} catch {
 			}
 			// コピー途中のファイルを削除
@@ -669,7 +670,10 @@ namespace JalveLin {
 					DirectoryInfo = (new System.IO.DirectoryInfo(queueFolder)).GetDirectories();
 					FileInfo = (new System.IO.DirectoryInfo(queueFolder)).GetFiles();
 					foreach(System.IO.FileInfo file in FileInfo) {
-						file.Attributes = System.IO.FileAttributes.Normal;
+						try {
+							file.Attributes = System.IO.FileAttributes.Normal;
+						} catch {
+						}
 					}
 					foreach(System.IO.DirectoryInfo dir in DirectoryInfo) {
 						try {

@@ -170,6 +170,14 @@ public class CopyExTests : IDisposable
     }
 
     [Fact]
+    public void FileIconReadsDocument()
+    {
+        var icon = new Chin.MyFileIcon(Write("a.txt", "a"));
+        Assert.NotNull(icon.TheIcon);
+        icon.Dispose();
+    }
+
+    [Fact]
     public void CancelButtonStopsCopyAndRemovesPartialFile()
     {
         string dest = Folder("dest"), partial = Path.Combine(dest, "big.bin");
