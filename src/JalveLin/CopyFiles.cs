@@ -88,8 +88,9 @@ namespace JalveLin {
 			// メンバーの初期化
 			if(_WriteLog && LogPath != "") {
 				try {
-					// A bare file name is checked against the current folder. GetFullPath can throw on
-					// a malformed path, and the catch turns that into the same "folder missing" IOException.
+					// A bare file name is checked against the current folder. GetFullPath can throw
+					// on a malformed path, and the catch turns that into the same "folder missing"
+					// IOException.
 					if(!System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(LogPath)))) {
 						throw new System.IO.IOException("ログを保存するフォルダが存在しません。");
 					}
