@@ -96,10 +96,7 @@ namespace Chin
         {
             return txt.Text;
         }
-        /// <summary>
-        /// This two-argument overload writes the text, and the one-argument overload reads it.
-        /// </summary>
-        public static void GetTextBoxText(TextBox txt, string str)
+        public static void SetTextBoxText(TextBox txt, string str)
         {
             txt.Text = str;
         }
@@ -107,10 +104,7 @@ namespace Chin
         {
             return txt.Text;
         }
-        /// <summary>
-        /// This two-argument overload writes the text, and the one-argument overload reads it.
-        /// </summary>
-        public static void GetRichTextBoxText(RichTextBox txt, string str)
+        public static void SetRichTextBoxText(RichTextBox txt, string str)
         {
             txt.Text = str;
         }
