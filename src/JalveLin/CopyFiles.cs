@@ -657,8 +657,8 @@ namespace JalveLin {
 			// 自分のディレクトリの属性の変更
 			TargetFolderInfo.Attributes = System.IO.FileAttributes.Normal;
 
-			System.IO.DirectoryInfo[] DirectoryInfo;
-			System.IO.FileInfo[] FileInfo;
+			System.IO.DirectoryInfo[] directories;
+			System.IO.FileInfo[] files;
 			System.Collections.Queue queue = new System.Collections.Queue();
 
 			queue.Enqueue(targetFolder);
@@ -668,15 +668,15 @@ namespace JalveLin {
 			while(queue.Count > 0) {
 				string queueFolder = queue.Dequeue() as string;
 				try {
-					DirectoryInfo = (new System.IO.DirectoryInfo(queueFolder)).GetDirectories();
-					FileInfo = (new System.IO.DirectoryInfo(queueFolder)).GetFiles();
-					foreach(System.IO.FileInfo file in FileInfo) {
+					directories = (new System.IO.DirectoryInfo(queueFolder)).GetDirectories();
+					files = (new System.IO.DirectoryInfo(queueFolder)).GetFiles();
+					foreach(System.IO.FileInfo file in files) {
 						try {
 							file.Attributes = System.IO.FileAttributes.Normal;
 						} catch {
 						}
 					}
-					foreach(System.IO.DirectoryInfo dir in DirectoryInfo) {
+					foreach(System.IO.DirectoryInfo dir in directories) {
 						try {
 							dir.Attributes = System.IO.FileAttributes.Normal;
 						} catch {
@@ -692,10 +692,10 @@ namespace JalveLin {
 		/// ファイル数を数えるルーチン
 		/// </summary>
 		private long CountFiles(string TargetFolder) {
-			int GetFiles = 0;
+			int count = 0;
 
-			System.IO.DirectoryInfo[] DirectoryInfo;
-			System.IO.FileInfo[] FileInfo;
+			System.IO.DirectoryInfo[] directories;
+			System.IO.FileInfo[] files;
 			System.Collections.Queue queue = new System.Collections.Queue();
 
 			queue.Enqueue(TargetFolder);
@@ -706,31 +706,30 @@ namespace JalveLin {
 				string queueFolder = queue.Dequeue() as string;
 				// ディレクトリ一覧を取得
 				try {
-					DirectoryInfo = (new System.IO.DirectoryInfo(queueFolder)).GetDirectories();
-					FileInfo = (new System.IO.DirectoryInfo(queueFolder)).GetFiles(filePattern);
-					foreach(System.IO.FileInfo file in FileInfo) {
-						++GetFiles;
+					directories = (new System.IO.DirectoryInfo(queueFolder)).GetDirectories();
+					files = (new System.IO.DirectoryInfo(queueFolder)).GetFiles(filePattern);
+					foreach(System.IO.FileInfo file in files) {
+						++count;
 					}
-					foreach(System.IO.DirectoryInfo dir in DirectoryInfo) {
+					foreach(System.IO.DirectoryInfo dir in directories) {
 						queue.Enqueue(dir.FullName);
 					}
 				} catch(System.Exception) {
 					// Any error anywhere in the tree discards the partial count and returns -2.
-					GetFiles = -2;
-					return GetFiles;
+					return -2;
 				}
 			}
-			return GetFiles;
+			return count;
 		}
 
 		/// <summary>
 		/// ファイル数とフォルダ数を数えるルーチン
 		/// </summary>
 		private long CountEntries(string TargetFolder) {
-			int GetFiles = 0;
+			int count = 0;
 
-			System.IO.DirectoryInfo[] DirectoryInfo;
-			System.IO.FileInfo[] FileInfo;
+			System.IO.DirectoryInfo[] directories;
+			System.IO.FileInfo[] files;
 			System.Collections.Queue queue = new System.Collections.Queue();
 
 			queue.Enqueue(TargetFolder);
@@ -741,20 +740,20 @@ namespace JalveLin {
 				while(queue.Count > 0) {
 					string queueFolder = queue.Dequeue() as string;
 					// ディレクトリ一覧を取得
-					DirectoryInfo = (new System.IO.DirectoryInfo(queueFolder)).GetDirectories();
-					FileInfo = (new System.IO.DirectoryInfo(queueFolder)).GetFiles(filePattern);
-					foreach(System.IO.FileInfo file in FileInfo) {
-						++GetFiles;
+					directories = (new System.IO.DirectoryInfo(queueFolder)).GetDirectories();
+					files = (new System.IO.DirectoryInfo(queueFolder)).GetFiles(filePattern);
+					foreach(System.IO.FileInfo file in files) {
+						++count;
 					}
-					foreach(System.IO.DirectoryInfo dir in DirectoryInfo) {
-						++GetFiles;
+					foreach(System.IO.DirectoryInfo dir in directories) {
+						++count;
 						queue.Enqueue(dir.FullName);
 					}
 				}
 			} catch(System.Exception) {
 				return -2;
 			}
-			return GetFiles;
+			return count;
 		}
 
 		/// <summary>
