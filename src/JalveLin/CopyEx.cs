@@ -55,7 +55,7 @@ namespace JalveLin
 		{
 			get
 			{
-				return (bool)(cf.Copying);
+				return cf.Copying;
 			}
 		}
 		public string[] LOG

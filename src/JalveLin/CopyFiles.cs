@@ -571,7 +571,7 @@ namespace JalveLin {
 		/// <returns>0: 正常終了 1: エラー 2: キャンセル</returns>
 		private int CopyFile(string sourceFile, string destFile, out System.Exception error) {
 			// Returns 0 for success and 1 for an exception, which is passed out through error. The
-			// loop above returns 2 on cancel.
+			// loop below returns 2 on cancel.
 			int result = 0;
 			error = null;
 			byte[] buffer = new byte[transferSize];
@@ -624,7 +624,7 @@ namespace JalveLin {
 					progressBarPersent.Invoke(new Chin.Utils.mySetProgressValuePlus(Chin.Utils.SetProgressValuePlus), new object[] { progressBarPersent });
 					// fileSize is never zero here, because a zero-length file makes the first Read
 					// return 0 and skips the loop.
-					labelPersent.Invoke(setLabelText, new object[] { labelPersent, copiedSize.ToString("#,##0") + " / " + fileSize.ToString("#,##0") + " Bytes  ( " + ((float)copiedSize / (float)fileSize * 100f).ToString("0") + "% )" });
+					labelPersent.Invoke(setLabelText, new object[] { labelPersent, copiedSize.ToString("#,##0") + " / " + fileSize.ToString("#,##0") + " Bytes  ( " + ((float)copiedSize / fileSize * 100f).ToString("0") + "% )" });
 				}
 
 				labelPersent.Invoke(setLabelText, new object[] { labelPersent, copiedSize.ToString("#,##0") + " / " + fileSize.ToString("#,##0") + " Bytes  ( 100% )" });
